@@ -36,7 +36,7 @@ public class ChunksGenerator : MonoBehaviour {
 			chunksGenerated.Add (chunk);
 			if (chunksGenerated.Count == 1) {
 				chunk.transform.localPosition = Vector3.zero;
-				lastChunkLocalPosition = Vector3.zero;
+				lastChunkLocalPosition = new Vector3 (0, 0, (int)chunk.chunkType * 6);
 			} else {
 				chunk.transform.localPosition = lastChunkLocalPosition;
 				// The next chunk starts after this one's length, which is its type value times 6.
@@ -81,7 +81,7 @@ public class ChunksGenerator : MonoBehaviour {
 			chunksGenerated.Add (chunk);
 			if (chunksGenerated.Count == 1) {
 				chunk.transform.localPosition = Vector3.zero;
-				lastChunkLocalPosition = Vector3.zero;
+				lastChunkLocalPosition = new Vector3 (0, 0, (int)chunk.chunkType * 6);
 			} else {
 				chunk.transform.localPosition = lastChunkLocalPosition;
 				lastChunkLocalPosition = new Vector3 (0, 0, lastChunkLocalPosition.z + ((int)chunk.GetComponent<Chunk> ().chunkType * 6));

@@ -49,12 +49,11 @@ public class MusicController : MonoBehaviour {
 	
 		float startTime = Time.time;
 		while (startTime + 1 > Time.time) {
-			// Intro falls from one third to 0 and gameplay rises to one fifth over one second;
-			// intro is never stopped here.
+			// Intro falls from one third to 0 and gameplay rises to one fifth over one second.
 			intro.volume = (startTime + 1 - Time.time) / 3;
 			gameplay.volume = (1 - (startTime + 1 - Time.time)) / 5;
 			yield return new WaitForEndOfFrame ();
 		}
-		menu.Stop ();
+		intro.Stop ();
 	}
 }
