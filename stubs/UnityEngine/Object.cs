@@ -41,12 +41,6 @@ namespace UnityEngine {
 		public static GameObject Find (string name) => Host.live.FirstOrDefault (c => c is Transform && !c.destroyed && c.name == name)?.gameObject;
 		public T GetComponent<T> () => components.OfType<T> ().FirstOrDefault ();
 		public T[] GetComponentsInChildren<T> () => components.OfType<T> ().Concat (transform.children.SelectMany (child => child.gameObject.GetComponentsInChildren<T> ())).ToArray ();
-
-		public void SendMessage (string method, SendMessageOptions options) {
-			foreach (var component in components.ToArray ()) {
-				Host.Call (component, method);
-			}
-		}
 	}
 
 	public class Component : Object {
@@ -57,7 +51,13 @@ namespace UnityEngine {
 
 		public T GetComponent<T> () => gameObject.GetComponent<T> ();
 		public T[] GetComponentsInChildren<T> () => gameObject.GetComponentsInChildren<T> ();
-		public void SendMessage (string method, SendMessageOptions options) => gameObject.SendMessage (method, options);
+
+		public void SendMessage (string method, SendMessageOptions options) {
+			foreach (var component in gameObject.components.ToArray ()) {
+				Host.Call (component, method);
+			}
+		}
+
 		internal virtual void Step () { }
 	}
 
@@ -108,9 +108,9 @@ namespace UnityEngine {
 	/// </summary>
 	public static class Host {
 		internal static List<Component> live = new List<Component> ();
-		internal static List<(Object obj, float time)> destroys = new List<(Object, float)> ();
-		internal static List<(MonoBehaviour owner, string method, float time)> invokes = new List<(MonoBehaviour, string, float)> ();
-		static List<(MonoBehaviour owner, IEnumerator routine, float time)> routines = new List<(MonoBehaviour, IEnumerator, float)> ();
+		internal static List<(Object obj, float time)> destroys = new ();
+		internal static List<(MonoBehaviour owner, string method, float time)> invokes = new ();
+		static List<(MonoBehaviour owner, IEnumerator routine, float time)> routines = new ();
 		static int frame;
 
 		/// <summary>
