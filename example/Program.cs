@@ -9,22 +9,25 @@ scene.Load ();
 Host.Step (2);
 var chunks = scene.generator.chunksGenerated;
 Debug.Log ($"track: {chunks.Count} chunks, the first {chunks.TakeWhile (c => c.chunkType == ChunkType.CHUNK_DEFAULT).Count ()} default, laid end to end up to z {chunks.Last ().transform.position.z}");
+foreach (var chunk in chunks.Skip (9).Take (5)) {
+	Debug.Log ($"{chunk.chunkType} at z {chunk.transform.position.z} (obstacles {chunk.generateObstacles}, totems {chunk.generateMonolits}, followers {chunk.generateWorshipers}): {chunk.randomArea [0].GetComponentsInChildren<Renderer> ().Length} small assets; slots: {string.Join (", ", chunk.obstacleSlots.Select (slot => slot.GetComponentsInChildren<Transform> ().ElementAtOrDefault (1)?.name ?? "empty"))}");
+}
 
-Debug.Log ("-- Play button");
+Debug.Log ("-- Play button; three roll events at once: the third finds both sources of sound 1 busy and is dropped");
 scene.music.StartIntro ();
 scene.bigCube.StartMoving ();
-foreach (var speed in new[] { 2f, 6f }) {
+foreach (var speed in new[] { 2f, 6f, 8f }) {
 	scene.bigCube.SetSpeed (speed);
 	scene.bigCube.PlaySound ();
-	Host.Run (0.6f);
 }
+Host.Run (1.2f);
 Debug.Log ($"-- intro's end; the big cube's GameStart: {scene.bigCube.animController.GetBool ("GameStart")}");
 scene.music.StartGameplay ();
 Host.Run (1.2f);
 
 Debug.Log ("-- the player runs to the followers ahead");
 var player = scene.player.transform;
-while (scene.player.followers.followers.Count < 3) {
+while (scene.player.followers.followers.Count < 5) {
 	var follower = scene.generator.GetComponentsInChildren<FollowerController> ().Where (f => !f.followerAquired && f.transform.position.z > player.position.z).OrderBy (f => f.transform.position.z).First ();
 	scene.MovePlayer (follower.transform.position, 0.5f);
 	scene.player.OnTriggerEnter (follower.GetComponent<Collider> ());
@@ -35,14 +38,16 @@ scene.PrintChain ();
 var help = (HelpController)Object.FindObjectOfType (typeof (HelpController));
 Debug.Log ($"a follower left behind calls: \"{help.myText.text}\" at {help.transform.position}, alpha {help.myText.color.a:0.00}");
 
-Debug.Log ("-- the last follower meets a trap");
-var last = scene.player.followers.followers.Last ();
-scene.trap.transform.position = last.transform.position + Vector3.right;
-last.OnTriggerEnter (scene.trap);
-var bone = last.modelController.GetComponent<Rigidbody> ();
+Debug.Log ("-- the last three followers meet a trap, the big cube and a fall");
+var dying = scene.player.followers.followers.Skip (2).ToArray ();
+scene.trap.transform.position = dying [0].transform.position + Vector3.right;
+dying [0].OnTriggerEnter (scene.trap);
+dying [1].OnTriggerEnter (scene.bigCube.GetComponent<Collider> ());
+dying [2].transform.position -= Vector3.up * 3;
+var bone = dying [0].modelController.GetComponent<Rigidbody> ();
 Vector3 before = bone.transform.position;
 scene.MovePlayer (player.position + new Vector3 (0, 0, 4), 0.1f);
-Debug.Log ($"it died: the chain holds {scene.player.followers.followers.Count}, its ragdoll went from {before} to {bone.transform.position}; popup gone: {help == null}");
+Debug.Log ($"dead: {string.Join (", ", dying.Select (f => f.death))}; the chain holds {scene.player.followers.followers.Count}; the trap's ragdoll went from {before} to {bone.transform.position}; the popup is gone: {help == null}");
 scene.PrintChain ();
 
 Debug.Log ("-- the first follower enters a portal's entrance, the second its exit");

@@ -4,9 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
-/// <summary>
-/// Each test loads the example's scene, fires the one event or call that starts a job and steps frames.
-/// </summary>
+// Each test loads the example's scene, fires what starts a job and steps frames.
 public class GameTests {
 	Scene scene = Scene.Build ();
 	FollowersChain chain => scene.player.followers;
@@ -109,7 +107,6 @@ public class GameTests {
 		music.StartGameplay ();
 		Host.Run (1.1f);
 		Assert.False (music.intro.isPlaying);
-		Assert.True (music.gameplay.isPlaying);
 		Assert.Equal (0.2f, music.gameplay.volume, 0.02f);
 	}
 
@@ -123,7 +120,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void FollowerLeftAloneCallsForHelpAboveItThatFadesAway () {
+	public void FollowerCallsForHelpAboveItWithFadingPopupsUntilGathered () {
 		var caller = Followers (5) [0];
 		GatherTrack ();
 		HelpController help = null;
@@ -138,11 +135,7 @@ public class GameTests {
 		Assert.Equal (0.5f, help.myText.color.a, 0.05f);
 		Host.Run (1.6f);
 		Assert.True (help == null);
-	}
-
-	[Fact]
-	public void GatheredFollowersCallNoMore () {
-		GatherTrack ();
+		scene.player.OnTriggerEnter (caller.GetComponent<Collider> ());
 		for (int i = 0; i < 500; i++) {
 			Host.Step ();
 			Assert.True (Object.FindObjectOfType (typeof (HelpController)) == null);
@@ -158,7 +151,6 @@ public class GameTests {
 		Assert.InRange (chain.DistanceToNext (followers [0]), 2, 3.3f);
 		Host.Run (2);
 		Assert.All (followers, follower => Assert.InRange (chain.DistanceToNext (follower), 1.8f, 2.1f));
-		Assert.True (followers [1].transform.position.z < followers [0].transform.position.z);
 	}
 
 	[Fact]

@@ -20,9 +20,6 @@ namespace UnityEngine {
 		public float length;
 	}
 
-	/// <summary>
-	/// Plays for its clip's length and prints what it plays.
-	/// </summary>
 	public class AudioSource : Component {
 		public AudioClip clip;
 		public float volume = 1;
@@ -70,9 +67,6 @@ namespace UnityEngine {
 		public Material material => materials [0];
 	}
 
-	/// <summary>
-	/// Forces change a velocity that moves the body each frame; no gravity, ground or collisions.
-	/// </summary>
 	public class Rigidbody : Component {
 		public bool isKinematic;
 		public bool useGravity;
@@ -108,9 +102,6 @@ namespace UnityEngine {
 		public Bounds bounds => new Bounds { min = transform.position - size * 0.5f, max = transform.position + size * 0.5f };
 	}
 
-	/// <summary>
-	/// Contacts are fired by the host, as the physics engine would.
-	/// </summary>
 	public class Collision {
 		public Vector3 relativeVelocity;
 		public Collider collider;

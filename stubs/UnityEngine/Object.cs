@@ -46,7 +46,7 @@ namespace UnityEngine {
 	public class Component : Object {
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
-		public override string name { get => gameObject.name; set => gameObject.name = value; }
+		public override string name => gameObject.name;
 		internal override GameObject root => gameObject;
 
 		public T GetComponent<T> () => gameObject.GetComponent<T> ();
