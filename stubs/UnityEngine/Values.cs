@@ -20,7 +20,7 @@ namespace UnityEngine {
 		public static Vector3 right => N.Vector3.UnitX;
 		public static Vector3 forward => N.Vector3.UnitZ;
 		public float magnitude => ((N.Vector3)this).Length ();
-		public Vector3 normalized => magnitude == 0 ? zero : N.Vector3.Normalize (this);
+		internal Vector3 normalized => magnitude == 0 ? zero : N.Vector3.Normalize (this);
 		public static Vector3 operator + (Vector3 a, Vector3 b) => N.Vector3.Add (a, b);
 		public static Vector3 operator - (Vector3 a, Vector3 b) => N.Vector3.Subtract (a, b);
 		public static Vector3 operator * (Vector3 a, float d) => N.Vector3.Multiply (a, d);
