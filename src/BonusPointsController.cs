@@ -20,6 +20,7 @@ public class BonusPointsController : MonoBehaviour {
 		myText.text = points+" POINTS";
 		this.transform.position = position;
 
+		StopCoroutine ("BonusPointsAnim");
 		StartCoroutine ("BonusPointsAnim");
 	}
 

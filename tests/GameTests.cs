@@ -117,6 +117,9 @@ public class GameTests {
 		Host.Run (1.5f);
 		Assert.Equal (0.5f, scene.bonus.myText.color.a, 0.05f);
 		Assert.Equal (4.5f, scene.bonus.transform.position.y, 0.1f);
+		scene.bonus.SetBonusPoints (200, new Vector3 (0, 3, 10));
+		Host.Run (1.5f);
+		Assert.Equal (4.5f, scene.bonus.transform.position.y, 0.1f);
 	}
 
 	[Fact]

@@ -91,6 +91,7 @@ namespace UnityEngine {
 		internal bool started;
 
 		public void StartCoroutine (string method, object value = null) => Host.Resume (this, (IEnumerator)Host.Call (this, method, value));
+		public void StopCoroutine (string method) => Host.routines.RemoveAll (routine => routine.owner == this && routine.routine.GetType ().Name.StartsWith ("<" + method + ">"));
 		public void Invoke (string method, float time) => Host.invokes.Add ((this, method, Time.time + time));
 	}
 
@@ -110,7 +111,7 @@ namespace UnityEngine {
 		internal static List<Component> live = new List<Component> ();
 		internal static List<(Object obj, float time)> destroys = new ();
 		internal static List<(MonoBehaviour owner, string method, float time)> invokes = new ();
-		static List<(MonoBehaviour owner, IEnumerator routine, float time)> routines = new ();
+		internal static List<(MonoBehaviour owner, IEnumerator routine, float time)> routines = new ();
 		static int frame;
 
 		/// <summary>
