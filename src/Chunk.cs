@@ -17,7 +17,7 @@ public class Chunk : MonoBehaviour {
 	/// <summary>
 	/// Each random area gets 2 to 4 assets; the upper bound is inclusive because of the + 1.
 	/// </summary>
-	int minRendomStuff = 2;
+	int minRandomStuff = 2;
 	int maxRandomStuff = 4;
 
 	void Start() {
@@ -54,7 +54,7 @@ public class Chunk : MonoBehaviour {
 		int assetsCount = ChunksGenerator.Instance.smallAssets.Count;
 		for (int i = 0; i < randomArea.Count; i++) {
 			
-			int number = Random.Range (minRendomStuff, maxRandomStuff + 1);
+			int number = Random.Range (minRandomStuff, maxRandomStuff + 1);
 			for (int n = 0; n < number; n++) {
 				float x = Random.Range (randomArea [i].bounds.min.x, randomArea[i].bounds.max.x);
 				// Assets sit at a fixed world height of 0.5 rather than on the area's bounds.

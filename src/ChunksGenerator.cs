@@ -10,7 +10,7 @@ public class ChunksGenerator : MonoBehaviour {
 	public List<GameObject> followersPrefabs= new List<GameObject>();
 	public List<GameObject> totemsPrefabs= new List<GameObject>();
 	Vector3 lastChunkLocalPosition = Vector3.zero;
-	int maxChunkNumer = 100;
+	int maxChunkNumber = 100;
 
 	private static ChunksGenerator _instance = null;
 	public static ChunksGenerator Instance {
@@ -44,7 +44,7 @@ public class ChunksGenerator : MonoBehaviour {
 			}
 		}
 
-		GenerateChunks (maxChunkNumer - chunksGenerated.Count);
+		GenerateChunks (maxChunkNumber - chunksGenerated.Count);
 	}
 
 	void Update() {
@@ -92,8 +92,8 @@ public class ChunksGenerator : MonoBehaviour {
 	public bool RemoveChunkFromGenerated(Chunk chunk) {
 		bool result = chunksGenerated.Remove (chunk);
 		// Keeps the track at 100 chunks by refilling whatever was removed.
-		if (result && chunksGenerated.Count < maxChunkNumer) {
-			GenerateChunks (maxChunkNumer - chunksGenerated.Count);
+		if (result && chunksGenerated.Count < maxChunkNumber) {
+			GenerateChunks (maxChunkNumber - chunksGenerated.Count);
 		}
 		return result;
 	}
