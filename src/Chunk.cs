@@ -61,7 +61,7 @@ public class Chunk : MonoBehaviour {
 				float y = 0.5f;
 				float z = Random.Range (randomArea [i].bounds.min.z, randomArea[i].bounds.max.z);
 
-				GameObject asset = Instantiate (ChunksGenerator.Instance.smallAssets [Random.Range(0, assetsCount)], new Vector3 (x, y, z), Quaternion.Euler(0, Random.Range(0, 360), 0)) as GameObject;
+				GameObject asset = Instantiate (ChunksGenerator.Instance.smallAssets [Random.Range(0, assetsCount)], new Vector3 (x, y, z), Quaternion.Euler(0, Random.Range(0, 360), 0));
 
 				asset.transform.parent = randomArea [i].transform;
 			}
@@ -81,30 +81,30 @@ public class Chunk : MonoBehaviour {
 
 			// Flag combinations not listed, such as only monoliths, leave the slot empty.
 			if (generateObstacles && !generateMonolits && !generateWorshipers) {
-				obstacle = Instantiate (ChunksGenerator.Instance.obstaclesPrefabs [Random.Range (0, obstacleCount)], obstacleSlot.transform.position, Quaternion.identity) as GameObject;
+				obstacle = Instantiate (ChunksGenerator.Instance.obstaclesPrefabs [Random.Range (0, obstacleCount)], obstacleSlot.transform.position, Quaternion.identity);
 			} else if (generateObstacles && generateMonolits) {
 				// 0 to 75 of 0 to 99 gives a 76% obstacle and 24% totem chance.
 				int number = Random.Range (0, 100);
 				if (number <= 75) {
-					obstacle = Instantiate (ChunksGenerator.Instance.obstaclesPrefabs [Random.Range (0, obstacleCount)], obstacleSlot.transform.position, Quaternion.identity) as GameObject;
+					obstacle = Instantiate (ChunksGenerator.Instance.obstaclesPrefabs [Random.Range (0, obstacleCount)], obstacleSlot.transform.position, Quaternion.identity);
 				} else {
-					obstacle = Instantiate (ChunksGenerator.Instance.totemsPrefabs [Random.Range (0, totemsCount)], obstacleSlot.transform.position, Quaternion.identity) as GameObject;
+					obstacle = Instantiate (ChunksGenerator.Instance.totemsPrefabs [Random.Range (0, totemsCount)], obstacleSlot.transform.position, Quaternion.identity);
 				}
 			} else if (generateObstacles && !generateMonolits && generateWorshipers) {
 				// 41% obstacle, 59% follower.
 				int number = Random.Range (0, 100);
 				if (number <= 40) {
-					obstacle = Instantiate (ChunksGenerator.Instance.obstaclesPrefabs [Random.Range (0, obstacleCount)], obstacleSlot.transform.position, Quaternion.identity) as GameObject;
+					obstacle = Instantiate (ChunksGenerator.Instance.obstaclesPrefabs [Random.Range (0, obstacleCount)], obstacleSlot.transform.position, Quaternion.identity);
 				} else {
-					obstacle = Instantiate (ChunksGenerator.Instance.followersPrefabs [Random.Range (0, followersCount)], obstacleSlot.transform.position, Quaternion.identity) as GameObject;
+					obstacle = Instantiate (ChunksGenerator.Instance.followersPrefabs [Random.Range (0, followersCount)], obstacleSlot.transform.position, Quaternion.identity);
 				}
 			} else if (!generateObstacles && generateMonolits && generateWorshipers) {
 				// 26% totem, 74% follower.
 				int number = Random.Range (0, 100);
 				if (number <= 25) {
-					obstacle = Instantiate (ChunksGenerator.Instance.totemsPrefabs [Random.Range (0, totemsCount)], obstacleSlot.transform.position, Quaternion.identity) as GameObject;
+					obstacle = Instantiate (ChunksGenerator.Instance.totemsPrefabs [Random.Range (0, totemsCount)], obstacleSlot.transform.position, Quaternion.identity);
 				} else {
-					obstacle = Instantiate (ChunksGenerator.Instance.followersPrefabs [Random.Range (0, followersCount)], obstacleSlot.transform.position, Quaternion.identity) as GameObject;
+					obstacle = Instantiate (ChunksGenerator.Instance.followersPrefabs [Random.Range (0, followersCount)], obstacleSlot.transform.position, Quaternion.identity);
 				}
 			} else if (!generateObstacles && !generateMonolits && generateWorshipers) {
 
@@ -112,7 +112,7 @@ public class Chunk : MonoBehaviour {
 				// empty.
 				int number = Random.Range (0, 101);
 				if (number <= 85) {
-					obstacle = Instantiate (ChunksGenerator.Instance.followersPrefabs [Random.Range (0, followersCount)], obstacleSlot.transform.position, Quaternion.identity) as GameObject;
+					obstacle = Instantiate (ChunksGenerator.Instance.followersPrefabs [Random.Range (0, followersCount)], obstacleSlot.transform.position, Quaternion.identity);
 				}
 			}
 

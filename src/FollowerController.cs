@@ -51,7 +51,7 @@ public class FollowerController : MonoBehaviour {
 		while (true) {
 			yield return new WaitForSeconds (Random.Range (4f, 10f));
 			if (!death && !followerAquired) {
-				GameObject helpObject = Instantiate (GameController.instance.HelpText) as GameObject;
+				GameObject helpObject = Instantiate (GameController.instance.HelpText);
 				helpObject.GetComponent<HelpController> ().ShowHelp ("HELP!!!", transform.position + Vector3.up * 3);
 			}
 		}
