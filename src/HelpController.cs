@@ -17,10 +17,10 @@ public class HelpController : MonoBehaviour {
 		myText.text = text;
 		this.transform.position = position;
 
-		StartCoroutine ("BonusPointsAnim");
+		StartCoroutine ("HelpAnim");
 	}
 
-	IEnumerator BonusPointsAnim() {
+	IEnumerator HelpAnim() {
 		float startTime = Time.time;
 		// Alpha goes from 1 to 0 over 3 seconds, e.g. 0.5 at 1.5 seconds.
 		while (startTime + 3 > Time.time) {
