@@ -108,7 +108,7 @@ public class Chunk : MonoBehaviour {
 				}
 			} else if (!generateObstacles && !generateMonolits && generateWorshipers) {
 
-				// Range 0 to 100 here, so about 84% of slots get a follower and the rest stay
+				// Range 0 to 100 here, so about 85% of slots get a follower and the rest stay
 				// empty.
 				int number = Random.Range (0, 101);
 				if (number <= 85) {
