@@ -1,4 +1,4 @@
-// The start: does the host's part. It builds the scene with blank placeholder art, loads it and plays a
+// The example does the host's part. It builds the scene with blank placeholder art, loads it and plays a
 // short session, firing what the engine, the scene's buttons and animations would fire.
 using System.Linq;
 using UnityEngine;
@@ -104,7 +104,7 @@ Host.Run (0.6f);
 Debug.Log ($"chunk gone: {gone == null}; the track holds {chunks.Count} chunks, up to z {chunks.Last ().transform.position.z}");
 
 /// <summary>
-/// The scene, built in code since scenes are not written: prefabs and inspector values set here.
+/// The scene, built in code: prefabs and inspector values set here.
 /// </summary>
 public class Scene {
 	public MusicController music;

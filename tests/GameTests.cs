@@ -4,7 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
-// Each test loads the example's scene, fires what starts a job and steps frames.
+// Each test loads the example's scene, fires what the host would and steps frames.
 public class GameTests {
 	Scene scene = Scene.Build ();
 	FollowersChain chain => scene.player.followers;
